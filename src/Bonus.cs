@@ -3,11 +3,16 @@ using UnityEngine;
 public enum BonusType
 {
     Multiplier,
-    Sparks
+    Sparks,
+    Speed,
+    Armor,
+    Coin,
+    Time
 }
 
 /// <summary>
-/// Marks a pickup. bonusType selects a multiplier or a sparks effect.
+/// Marks a pickup. bonusType selects its effect: speed smashes, an armor shield, a coin or extra
+/// time on a bonus level.
 /// </summary>
 public class Bonus : MonoBehaviour
 {

@@ -12,6 +12,20 @@ namespace rentevik.circle.hero
         public int second;
         public float angle;
     }
+
+    /// <summary>
+    /// One level's weights, each array parallel to its GameConfig list; isBonus marks a timed
+    /// bonus level.
+    /// </summary>
+    [System.Serializable]
+    public class LevelChances
+    {
+        public float[] platformChances;
+        public float[] platformSetChances;
+        public float[] unitChances;
+        public float[] bonusChances;
+        public bool isBonus;
+    }
     
     /// <summary>
     /// Parallel arrays indexed by skin number; each array needs an entry for every skin index used.

@@ -566,8 +566,8 @@ namespace rentevik.circle.hero
                     else 
                         if (row)
                     {
-                        meshRenderer.sharedMaterial = speedMaterial;
-                        foreach (ParticleSystem ps in Instantiate(speedParticles, meshRenderer.transform).GetComponentsInChildren<ParticleSystem>())
+                        meshRenderer.sharedMaterial = rowMaterial;
+                        foreach (ParticleSystem ps in Instantiate(rowParticles, meshRenderer.transform).GetComponentsInChildren<ParticleSystem>())
                         {
                             ParticleSystem.ShapeModule shape = ps.shape;
                             shape.meshRenderer = meshRenderer;
