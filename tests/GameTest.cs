@@ -26,9 +26,18 @@ public abstract class GameTest
     }
 
     /// <summary>
-    /// A player past the intro, at the given level, with these PlayerPrefs.
+    /// A player past the intro, at the given level, with these PlayerPrefs, one frame in.
     /// </summary>
     protected static void Play(int level = 0, params (string key, int value)[] prefs)
+    {
+        Load(level, prefs);
+        Commands.Frames(1);
+    }
+
+    /// <summary>
+    /// As Play, but stops before the first frame, while the level is not yet built.
+    /// </summary>
+    protected static void Load(int level, params (string key, int value)[] prefs)
     {
         EngineHost.Reset();
         MoPubAndroid.Reset();
@@ -42,7 +51,6 @@ public abstract class GameTest
 
         Scene0.Register();
         EngineHost.LoadScene(0);
-        Commands.Frames(1);
     }
 
     protected static void FramesUntil(Func<bool> condition, int limit = 2000)

@@ -120,6 +120,7 @@ public class JobTests : GameTest
         FramesUntil(() => Hero.score > 0);
         Commands.Touch("trap");
         Vector3 died = Hero.transform.position;
+        Assert.False(All<GameOverMenu>().Single().video.activeSelf);
         Commands.Frames(100);
         Assert.True(All<GameOverMenu>().Single().video.activeSelf);
         Commands.Click("GameOverMenu.Revive");
