@@ -201,7 +201,9 @@ public static class Commands
         {
             ["level"] = "" + player.level,
             ["score"] = "" + player.score,
+            ["best"] = "" + PlayerPrefs.GetInt("best"),
             ["coins"] = "" + player.coins,
+            ["skin"] = "" + PlayerPrefs.GetInt("skin"),
             ["hero"] = player.enabled ? "y " + player.transform.position.y.ToString("F1") : "dead",
             ["tower"] = (Math.Atan2(facing.x, facing.z) * 180 / Math.PI).ToString("F0") + " degrees",
             ["score label"] = player.scoreLabel.text,

@@ -130,6 +130,7 @@ public class JobTests : GameTest
         Assert.Equal("5", Hero.scoreLabel.text);
         Assert.Contains(All<Platform>(), p => p.transform.position.y > 0 && p.GetComponentsInChildren<Collider>().All(c => c.enabled));
         Assert.Equal(1, Logged("OnRewardedVideoReceivedRewardEvent"));
+        Assert.Equal(2, Logged("mopub request rewarded"));
     }
 
     [Fact]
