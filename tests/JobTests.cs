@@ -305,6 +305,9 @@ public class JobTests : GameTest
         Assert.Equal(new[] { 8, 4 }, roots.Select(r => r.GetComponent<MeshFilter>().sharedMesh.vertices.Length));
         Assert.Equal(new Vector3(3, 0, 0), roots[0].GetComponent<MeshFilter>().sharedMesh.vertices[5]);
         Assert.Empty(All<EasyDecal>());
+        EasyDecal other = new GameObject("Other", typeof(EasyDecal)).GetComponent<EasyDecal>();
+        Assert.Empty(RuntimeDecalCombiner.Combine(new[] { other }));
+        Assert.True(other.gameObject.activeSelf);
     }
 
     [Fact]

@@ -8,8 +8,7 @@ public class MoPubBase
 {
     public enum LogLevel
     {
-        MPLogLevelDebug,
-        MPLogLevelNone
+        MPLogLevelDebug
     }
 
     public class SdkConfiguration

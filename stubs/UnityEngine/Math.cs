@@ -19,8 +19,6 @@ namespace UnityEngine
         public static Vector2 up => new Vector2(0, 1);
 
         public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-
-        public override string ToString() => $"({x:F1}, {y:F1})";
     }
 
     public struct Vector3

@@ -147,8 +147,6 @@ namespace UnityEngine
         public void SetFloat(string key, float value) => parameters[key] = value;
 
         public bool GetBool(string key) => parameters.TryGetValue(key, out object value) && (bool)value;
-
-        public float GetFloat(string key) => parameters.TryGetValue(key, out object value) ? (float)value : 0;
     }
 
     /// <summary>
