@@ -127,7 +127,7 @@ public static class Commands
             case "speed":
             case "armor":
             case "time":
-                return c.GetComponent<Bonus>() != null && c.GetComponent<Bonus>().bonusType.ToString().ToLower() == what;
+                return c.GetComponent<Bonus>()?.bonusType.ToString().ToLower() == what;
             default:
                 throw new ArgumentException("touch takes platform, trap, end, cage, coin, speed, armor or time");
         }
