@@ -75,7 +75,9 @@ public class MoPubAd : BaseAd
         // FAILED TO PLAY
         MoPubManager.OnRewardedVideoFailedToPlayEvent += (adUnitId, json) =>
         {
-
+            Debug.Log("OnRewardedVideoFailedToPlayEvent");
+            isLoadedReward = false;
+            MoPubAndroid.RequestRewardedVideo(_rewardedVideoAdUnits[0], null, null, null, 99999, 99999, null);
         };
 
         MoPubManager.OnRewardedVideoExpiredEvent += (adUnitId) =>

@@ -123,6 +123,11 @@ public class JobTests : GameTest
         Assert.False(All<GameOverMenu>().Single().video.activeSelf);
         Commands.Frames(100);
         Assert.True(All<GameOverMenu>().Single().video.activeSelf);
+        MoPubAndroid.Plays = false;
+        Commands.Click("GameOverMenu.Revive");
+        Assert.False(Hero.enabled);
+        Assert.True(All<GameOverMenu>().Single().video.activeSelf);
+        MoPubAndroid.Plays = true;
         Commands.Click("GameOverMenu.Revive");
         Assert.True(Hero.enabled);
         Assert.False(Open<GameOverMenu>());
@@ -130,7 +135,7 @@ public class JobTests : GameTest
         Assert.Equal("5", Hero.scoreLabel.text);
         Assert.Contains(All<Platform>(), p => p.transform.position.y > 0 && p.GetComponentsInChildren<Collider>().All(c => c.enabled));
         Assert.Equal(1, Logged("OnRewardedVideoReceivedRewardEvent"));
-        Assert.Equal(2, Logged("mopub request rewarded"));
+        Assert.Equal(3, Logged("mopub request rewarded"));
     }
 
     [Fact]
@@ -191,6 +196,13 @@ public class JobTests : GameTest
         int rows = All<Platform>().Length;
         FramesUntil(() => Progress != "");
         Assert.Equal(rows + 1, All<Platform>().Length);
+        float bottom = All<Platform>().Min(p => p.transform.position.y);
+        Commands.Touch("trap");
+        Commands.Frames(100);
+        Commands.Click("GameOverMenu.Revive");
+        rows = All<Platform>().Length;
+        FramesUntil(() => All<Platform>().Length > rows);
+        Assert.True(All<Platform>().Min(p => p.transform.position.y) < bottom);
         Commands.Frames(50);
         Assert.Equal("00:29", Hero.timerText.text);
         Assert.Equal(0, Hero.score);

@@ -1,6 +1,7 @@
 // Stand-in for the MoPub ad SDK, an ad service that is not rebuilt here: a request raises its ad
 // unit's loaded event, or its failed event while a test has turned the fill off; showing an ad
-// raises the events a finished ad would. Each call is written to the log.
+// raises the events a finished ad would, or a video's failed-to-play event while a test has turned
+// playing off. Each call is written to the log.
 using System;
 using UnityEngine;
 
@@ -24,6 +25,11 @@ public class MoPubAndroid : MoPubBase
     /// Off makes every request fail, for a test.
     /// </summary>
     public static bool Fill = true;
+
+    /// <summary>
+    /// Off makes every rewarded video fail to play, for a test.
+    /// </summary>
+    public static bool Plays = true;
 
     public static bool IsSdkInitialized { get; private set; }
 
@@ -73,17 +79,24 @@ public class MoPubAndroid : MoPubBase
     public static void ShowRewardedVideo(string adUnitId, string customData)
     {
         Debug.Log("mopub show rewarded");
+        if (!Plays)
+        {
+            MoPubManager.OnRewardedVideoFailedToPlayEvent?.Invoke(adUnitId, "failed to play");
+            return;
+        }
+
         MoPubManager.OnRewardedVideoShownEvent?.Invoke(adUnitId);
         MoPubManager.OnRewardedVideoReceivedRewardEvent?.Invoke(adUnitId, "reward", 1);
         MoPubManager.OnRewardedVideoClosedEvent?.Invoke(adUnitId);
     }
 
     /// <summary>
-    /// Drops every subscriber and turns the fill back on.
+    /// Drops every subscriber and turns the fill and playing back on.
     /// </summary>
     public static void Reset()
     {
         Fill = true;
+        Plays = true;
         IsSdkInitialized = false;
         MoPubManager.Reset();
     }

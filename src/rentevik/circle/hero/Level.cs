@@ -101,9 +101,11 @@ namespace rentevik.circle.hero
         /// </summary>
         public void RestorePrevPlatform()
         {
+            int lastCurrent = current;
             current = targetPlatform - 1;
             GameObject isntance = GeneratePlatform(gameConfig.platforms[0] , 0f, true);
             platfroms[current] = isntance;
+            current = lastCurrent;
             targetPlatform--;
         }
         /// <summary>

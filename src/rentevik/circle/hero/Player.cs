@@ -89,7 +89,7 @@ namespace rentevik.circle.hero
         {            
             // Captures the camera's height offset above the hero once, so later follows keep the
             // same framing.
-            deltaCamera = Camera.main.transform.position.y - minCamera;
+            deltaCamera = Camera.main.transform.position.y - transform.position.y;
             UpdateCameraPosition();
             crushNextPlatform = 0;
             platformsInRow = 0;
