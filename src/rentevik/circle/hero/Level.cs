@@ -17,7 +17,7 @@ namespace rentevik.circle.hero
 
         private int targetPlatform;
 
-        private List<GameObject> platfroms = new List<GameObject>();
+        private List<GameObject> platforms = new List<GameObject>();
 
         public static float spaceHeight = 2.4f;
         int current;
@@ -69,9 +69,7 @@ namespace rentevik.circle.hero
             for (int i = 0; i < 33; i++)
             {
                 current = i;
-                GameObject isntance = GetNextPlatform();
-
-                platfroms.Add(isntance);
+                platforms.Add(GetNextPlatform());
                 GameObject tube = Instantiate(gameConfig.tubes[UnityEngine.Random.Range(0, gameConfig.tubes.Length)]);
                 tube.transform.SetParent(transform);
                 tube.transform.position = Vector3.down * (3.195f * i);
@@ -81,7 +79,7 @@ namespace rentevik.circle.hero
             // Walls sit 9.6 apart, which is four platform gaps of 2.4.
             for (int i = 0; i < 11; i++)
             {
-                SpawWall(i);
+                SpawnWall(i);
             }
 
             Vector2 size = fill.sizeDelta;
@@ -89,7 +87,7 @@ namespace rentevik.circle.hero
             fill.sizeDelta = size;
         }
 
-        private void SpawWall(int i)
+        private void SpawnWall(int i)
         {
             GameObject wall = Instantiate(gameConfig.walls[UnityEngine.Random.Range(0, gameConfig.walls.Length)]);
             wall.transform.position += Vector3.down * (9.6f * i);
@@ -103,8 +101,7 @@ namespace rentevik.circle.hero
         {
             int lastCurrent = current;
             current = targetPlatform - 1;
-            GameObject isntance = GeneratePlatform(gameConfig.platforms[0] , 0f, true);
-            platfroms[current] = isntance;
+            platforms[current] = GeneratePlatform(gameConfig.platforms[0], 0f, true);
             current = lastCurrent;
             targetPlatform--;
         }
@@ -140,11 +137,11 @@ namespace rentevik.circle.hero
                 {
                     // Radians, in twelve 30-degree steps. GeneratePlatform converts back to
                     // degrees.
-                    float inafngle = UnityEngine.Random.Range(0, 12) * Mathf.PI * 2f / 12f;
+                    float angle = UnityEngine.Random.Range(0, 12) * Mathf.PI * 2f / 12f;
                     if (prevGeneratedPlatform == -1)
-                        inafngle = 0;
+                        angle = 0;
                     prevGeneratedPlatform = i;
-                    return GeneratePlatform(gameConfig.platforms[i], inafngle, platfroms.Count == 0);
+                    return GeneratePlatform(gameConfig.platforms[i], angle, platforms.Count == 0);
                 }
             }
 
@@ -180,7 +177,7 @@ namespace rentevik.circle.hero
             bool isLast = false;
             // The platform added at index last becomes the end piece. Bonus levels skip this and
             // keep extending.
-            if (platfroms.Count == last && !IsBonusLevel())
+            if (platforms.Count == last && !IsBonusLevel())
             {
                 prefab = gameConfig.platformEnd;
                 isLast = true;
@@ -188,20 +185,20 @@ namespace rentevik.circle.hero
             GameObject platform = Instantiate(prefab, transform);
             platform.transform.position = GetPlatformPosition(current);
             if (isLast && Player.instance.isIntro)
-                platform.transform.rotation = Quaternion.Euler(0, 0, 0) * platform.transform.rotation;
+                platform.transform.rotation = Quaternion.identity * platform.transform.rotation;
             else
                 platform.transform.rotation = Quaternion.Euler(0, ang * 180 / Mathf.PI, 0) * platform.transform.rotation;
-            Platform platfrormInstance = platform.GetComponent<Platform>();
+            Platform platformInstance = platform.GetComponent<Platform>();
             // Units go only on normal levels, never on the first platform, and only where the
             // prefab has spawn points.
-            if (!levelConfig.isBonus && platfrormInstance != null && !isFirst && (platfrormInstance.unitLocations.Length > 0))
+            if (!levelConfig.isBonus && platformInstance != null && !isFirst && (platformInstance.unitLocations.Length > 0))
             {
                 GameObject unitPrefab = GetWeighted(gameConfig.units, levelConfig.unitChances);
                 bool isMage = unitPrefab != null && unitPrefab.GetComponent<Unit>().isMage;
                 // Unit prefabs must carry a Unit component.
                 if (unitPrefab != null && IsUnitsOnLevel(isMage))
                 {
-                    Transform unitLocation = platfrormInstance.unitLocations[UnityEngine.Random.Range(0, platfrormInstance.unitLocations.Length)];
+                    Transform unitLocation = platformInstance.unitLocations[UnityEngine.Random.Range(0, platformInstance.unitLocations.Length)];
                     GameObject unit = Instantiate(unitPrefab);
                     unit.transform.SetParent(platform.transform);
                     unit.transform.position = unitLocation.position;
@@ -209,7 +206,7 @@ namespace rentevik.circle.hero
                     Unit unitInstance = unit.GetComponent<Unit>();
                     unitInstance.location = unitLocation.GetComponent<Location>();
                     unitInstance.distance = unitInstance.location.distance;
-                    platfrormInstance.units.Add(unitInstance);
+                    platformInstance.units.Add(unitInstance);
                 }
             }
             // Bonus levels roll two bonuses per platform.
@@ -233,7 +230,7 @@ namespace rentevik.circle.hero
             }
 
             // A cage and a caged character go on the end platform of milestone levels.
-            if (platfroms.Count == last)
+            if (platforms.Count == last)
             {
                 int target = Player.instance.level + 1;
                 if (IsCageLevel(Player.instance.level))
@@ -245,11 +242,11 @@ namespace rentevik.circle.hero
                     int skinIndex = target / 10 + 12 - 1;
                     if (Player.instance.isIntro)
                         skinIndex = 19;
-                    GameObject cagedunit = Instantiate(cageUnitPrefab, platform.transform);
-                    cagedunit.GetComponentInChildren<MeshFilter>().sharedMesh = gameConfig.skins.mesh[skinIndex];
-                    cagedunit.GetComponentInChildren<MeshRenderer>().sharedMaterial = gameConfig.skins.material[skinIndex];
-                    cagedunit.transform.localPosition = Vector3.up * 0.25f;
-                    cagedunit.GetComponent<CageUnit>().bubble.SetActive(Player.instance.isIntro);
+                    GameObject cagedUnit = Instantiate(cageUnitPrefab, platform.transform);
+                    cagedUnit.GetComponentInChildren<MeshFilter>().sharedMesh = gameConfig.skins.mesh[skinIndex];
+                    cagedUnit.GetComponentInChildren<MeshRenderer>().sharedMaterial = gameConfig.skins.material[skinIndex];
+                    cagedUnit.transform.localPosition = Vector3.up * 0.25f;
+                    cagedUnit.GetComponent<CageUnit>().bubble.SetActive(Player.instance.isIntro);
                 }
             }
 
@@ -275,8 +272,8 @@ namespace rentevik.circle.hero
             if (bonusPrefab != null && !isLast)
             {
                 GameObject bonus = Instantiate(bonusPrefab, transform);
-                float an = UnityEngine.Random.Range(0, Mathf.PI * 2);
-                bonus.transform.position = platform.transform.position + Vector3.forward * Mathf.Cos(an) * 1.5f + Vector3.right * Mathf.Sin(an) * 1.5f + Vector3.up * (0.8f);
+                float angle = UnityEngine.Random.Range(0, Mathf.PI * 2);
+                bonus.transform.position = platform.transform.position + Vector3.forward * Mathf.Cos(angle) * 1.5f + Vector3.right * Mathf.Sin(angle) * 1.5f + Vector3.up * (0.8f);
             }
         }
 
@@ -373,11 +370,11 @@ namespace rentevik.circle.hero
             return Vector3.down * (spaceHeight * i - 0.1f);
         }
 
-        private void DisabelSegment(int segment, GameObject platfrorm)
+        private void DisableSegment(int segment, GameObject platform)
         {
-            platfrorm.transform.GetChild(segment).gameObject.SetActive(false);
+            platform.transform.GetChild(segment).gameObject.SetActive(false);
             // Wraps around 24 segments, so segment 23 also disables segment 0.
-            platfrorm.transform.GetChild((segment + 1) % 24).gameObject.SetActive(false);
+            platform.transform.GetChild((segment + 1) % 24).gameObject.SetActive(false);
         }
 
         // Update is called once per frame
@@ -417,9 +414,9 @@ namespace rentevik.circle.hero
 
                             fireball.transform.SetParent(unit.transform.parent);
                             fireball.transform.position = unit.transform.position;
-                            Unit fireabllInstance = fireball.GetComponent<Unit>();
-                            fireabllInstance.location = unit.location;
-                            fireabllInstance.distance = fireabllInstance.location.distance;
+                            Unit fireballInstance = fireball.GetComponent<Unit>();
+                            fireballInstance.location = unit.location;
+                            fireballInstance.distance = fireballInstance.location.distance;
                             SoundManager.instance.PlayFireBall(fireball.transform.position);
                         });
                        
@@ -473,13 +470,12 @@ namespace rentevik.circle.hero
                     // turn, and the unit may be destroyed before the turn completes.
                     unit.direction = -unit.direction;
                     unit.distance = unit.location.distance;
-                    Unit ptr = unit;
                     unit.canMove = false;
 
                     unit.transform.DORotateQuaternion(Quaternion.Euler(0, 180, 0) * unit.transform.rotation, 0.3f).OnComplete(()=>
                     {
-                        if (ptr != null)
-                            ptr.canMove = true;
+                        if (unit != null)
+                            unit.canMove = true;
                     });
                 }
             }
@@ -490,7 +486,7 @@ namespace rentevik.circle.hero
             // Uses the count before this break, in integer division. Example: 16 of last 32 gives
             // 1600 / 31 = 51%.
             percentLabel.text = (targetPlatform * 100) / (last - 1) + "% complete";
-            GameObject platform = platfroms[targetPlatform];
+            GameObject platform = platforms[targetPlatform];
 
             // The end platform is never broken here.
             if (targetPlatform >= last)
@@ -528,10 +524,10 @@ namespace rentevik.circle.hero
             size.x = 180 * targetPlatform / last;
             fill.sizeDelta = size;
             // Collision is disabled first, so the ball drops through while the pieces fly.
-            Collider[] unitColliders = platform.transform.GetComponentsInChildren<Collider>();
-            for (int i = 0; i < unitColliders.Length; i++)
+            Collider[] colliders = platform.transform.GetComponentsInChildren<Collider>();
+            for (int i = 0; i < colliders.Length; i++)
             {
-                unitColliders[i].enabled = false;
+                colliders[i].enabled = false;
             }
 
             // Each piece is detached into world space and pushed outward with no gravity. It
@@ -585,9 +581,9 @@ namespace rentevik.circle.hero
             {
                 current++;
                 last++;
-                platfroms.Add(GetNextPlatform());
+                platforms.Add(GetNextPlatform());
                 if (current % 3 == 0)
-                    SpawWall(current / 3);
+                    SpawnWall(current / 3);
             }
           
         }
