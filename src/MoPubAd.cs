@@ -25,12 +25,11 @@ public class MoPubAd : BaseAd
     /// requests go out. Attaching handlers before any request keeps the first loaded event from
     /// being lost.
     /// </summary>
-    IEnumerator CoruotineInit()
+    IEnumerator CoroutineInit()
     {
-        var ret = _rewardedVideoAdUnits[0];
         MoPubAndroid.InitializeSdk(new MoPubBase.SdkConfiguration()
         {
-            AdUnitId = ret,
+            AdUnitId = _rewardedVideoAdUnits[0],
             LogLevel = MoPubBase.LogLevel.MPLogLevelDebug
         });
 
@@ -164,7 +163,7 @@ public class MoPubAd : BaseAd
     /// </summary>
     public override void Init()
     {
-        AdsAnaliticsManager.instance.StartCoroutine(CoruotineInit());
+        AdsAnaliticsManager.instance.StartCoroutine(CoroutineInit());
     }
 
     public override bool IsLoadedInterstitial()
