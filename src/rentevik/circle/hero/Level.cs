@@ -383,7 +383,7 @@ namespace rentevik.circle.hero
             if (!Player.instance.enabled) return;
             // Breaks at most one platform per frame, once the player is 0.5 below the target
             // platform.
-            if (player.transform.position.y < GetPlatformPosition(targetPlatform).y - 0.5f)
+            if (player.position.y < GetPlatformPosition(targetPlatform).y - 0.5f)
             {
                 KillPlatform(false, false);
             }

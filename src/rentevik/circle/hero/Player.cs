@@ -241,7 +241,7 @@ namespace rentevik.circle.hero
                     rotation = 0;
                 }
             }
-            transform.transform.rotation = Quaternion.Euler(-90, 0, 90 + rotation);
+            transform.rotation = Quaternion.Euler(-90, 0, 90 + rotation);
             // Speed grows by gravity each step and is capped at maxSpeed.
             speed += gravity * Time.deltaTime;
             if (speed > maxSpeed)
