@@ -329,7 +329,7 @@ public class JobTests : GameTest
         Transform bonus = All<rotate>().First().transform;
         Quaternion turned = bonus.rotation;
         Commands.Touch("speed");
-        MainMenu.instance.FunfairSkin(1);
+        MainMenu.instance.ShowNewSkin(1);
         Quaternion glow = NewSkinMenu.instance.glow.transform.rotation;
         Commands.Frames(5);
         Assert.NotEqual(turned, bonus.rotation);

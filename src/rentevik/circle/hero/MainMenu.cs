@@ -114,7 +114,7 @@ namespace rentevik.circle.hero
         /// <summary>
         /// Opens the new-skin popup for the given skin index.
         /// </summary>
-        public void FunfairSkin(int index)
+        public void ShowNewSkin(int index)
         {
             NewSkinMenu.instance.Show(index);
         }

@@ -147,7 +147,7 @@ namespace rentevik.circle.hero
                 // stores level 21, giving 21 / 10 + 11 = 13.
                 int skinNumber = (level / 10) + 12 - 1;
                 SetSkin(skinNumber);
-                MainMenu.instance.FunfairSkin(skinNumber);
+                MainMenu.instance.ShowNewSkin(skinNumber);
             }
             else
             {

@@ -29,7 +29,7 @@ namespace rentevik.circle.hero
                     Player.instance.SetSkin(index);
                     MarketMenu.instance.SetSkin(index);
                     MarketMenu.instance.UpdateCoinData(gameObject, index);
-                    MainMenu.instance.FunfairSkin(index);
+                    MainMenu.instance.ShowNewSkin(index);
                 }
             }
         }
