@@ -48,10 +48,10 @@ namespace rentevik.circle.hero
 
             for (int index = 12; index < 20; index++)
             {
-                var skinCoin = Instantiate(skinLevelPrefab, tabRoot);
-                skinCoin.GetComponent<SkinButtonLevels>().index = index;
-                skinCoin.GetComponent<SkinButtonLevels>().price = gameConfig.skins.price[index];
-                var rectTransform = skinCoin.GetComponent<RectTransform>();
+                var skinLevel = Instantiate(skinLevelPrefab, tabRoot);
+                skinLevel.GetComponent<SkinButtonLevels>().index = index;
+                skinLevel.GetComponent<SkinButtonLevels>().price = gameConfig.skins.price[index];
+                var rectTransform = skinLevel.GetComponent<RectTransform>();
                 // Level rows follow the coin grid with a 30-unit gap; index 12 sits at (-80, 0).
                 rectTransform.anchoredPosition = new Vector2((index % 4) * 55 - 80, -(index / 4) * 55 + 105);
                 if (activeIndex == index)
@@ -59,7 +59,7 @@ namespace rentevik.circle.hero
                     selector.anchoredPosition = rectTransform.anchoredPosition;
                 }
 
-                UpdateLevelData(skinCoin, index);
+                UpdateLevelData(skinLevel, index);
             }
         }
 
@@ -86,26 +86,26 @@ namespace rentevik.circle.hero
             }
         }
 
-        public void UpdateLevelData(GameObject skinCoin, int i)
+        public void UpdateLevelData(GameObject skinLevel, int i)
         {
             // For level skins, price holds the required level, compared against the zero-based
             // level.
             if (Player.instance.level < gameConfig.skins.price[i])
             {
-                skinCoin.transform.Find("icon").GetComponent<Image>().sprite = gameConfig.skins.grey[i];
-                skinCoin.transform.Find("current").GetComponent<Text>().text = "" + gameConfig.skins.price[i];
-                skinCoin.transform.Find("level").gameObject.SetActive(true);
+                skinLevel.transform.Find("icon").GetComponent<Image>().sprite = gameConfig.skins.grey[i];
+                skinLevel.transform.Find("current").GetComponent<Text>().text = "" + gameConfig.skins.price[i];
+                skinLevel.transform.Find("level").gameObject.SetActive(true);
             }
             else
             {
-                skinCoin.transform.Find("icon").GetComponent<Image>().sprite = gameConfig.skins.icon[i];
-                skinCoin.transform.Find("current").gameObject.SetActive(false);
-                skinCoin.transform.Find("level").gameObject.SetActive(false);
+                skinLevel.transform.Find("icon").GetComponent<Image>().sprite = gameConfig.skins.icon[i];
+                skinLevel.transform.Find("current").gameObject.SetActive(false);
+                skinLevel.transform.Find("level").gameObject.SetActive(false);
             }
 
             if (PlayerPrefs.GetInt("skin") == i)
             {
-                selector.DOAnchorPos(skinCoin.GetComponent<RectTransform>().anchoredPosition, 0.5f);
+                selector.DOAnchorPos(skinLevel.GetComponent<RectTransform>().anchoredPosition, 0.5f);
             }
         }
 
